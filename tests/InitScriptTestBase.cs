@@ -29,16 +29,21 @@ namespace VALRELIO.InitScript.Common.Tests
 
         protected string Output { get { return _output.ToString(); } }
 
+        private string _sampleFolder;
+
         /// <summary>
-        /// A folder holding a copy of the sample metadata assembly.
+        /// A folder holding a copy of the sample metadata assembly, made on first use.
         /// </summary>
         protected string SampleFolder
         {
             get
             {
-                var folder = Directory.CreateDirectory(Path.Combine(Folder, "metadata")).FullName;
-                File.Copy(Path.Combine(AppContext.BaseDirectory, "Sample.Metadata.dll"), Path.Combine(folder, "Sample.Metadata.dll"), true);
-                return folder;
+                if (_sampleFolder == null)
+                {
+                    _sampleFolder = Directory.CreateDirectory(Path.Combine(Folder, "metadata")).FullName;
+                    File.Copy(Path.Combine(AppContext.BaseDirectory, "Sample.Metadata.dll"), Path.Combine(_sampleFolder, "Sample.Metadata.dll"));
+                }
+                return _sampleFolder;
             }
         }
 
