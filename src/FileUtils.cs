@@ -16,8 +16,7 @@ namespace VALRELIO.InitScript.Common
 
             // The substring keeps the separator itself; Trim strips it, so "a\\b.dll" yields
             // "b.dll".
-            var temp = filePath.Substring(index);
-            return temp.Trim(Path.DirectorySeparatorChar);
+            return filePath.Substring(index).Trim(Path.DirectorySeparatorChar);
         }
 
         internal static void CreateFile(string directory, string fileName, string content)
