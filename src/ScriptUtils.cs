@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using VALRELIO.InitScript.Common;
 
 namespace VALRELIO.InitScript.Common
 {
